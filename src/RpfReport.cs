@@ -29,9 +29,9 @@ namespace WeldaZa
         public readonly List<string> AimCam = new List<string>();     // nişan kamerası
         public readonly List<string> Explosion = new List<string>();  // patlama modu
         /// <summary>
-        /// Maps each flagged file to the pattern that triggered it. Keys are compared with the
+        /// Maps each phrase found to the first file that held it. Keys are compared with the
         /// default case-sensitive rules.
         /// </summary>
-        public readonly Dictionary<string, string> TextHits = new Dictionary<string, string>(); // dosya → tetikleyen desen
+        public readonly Dictionary<string, string> TextHits = new Dictionary<string, string>(); // desen → ilk bulunduğu dosya
     }
 }

@@ -397,7 +397,7 @@ namespace WeldaZa
             using (GraphicsPath p = Th.Round(r, 10))
             {
                 using (SolidBrush b = new SolidBrush(Selected ? Th.A(Th.Blue, 34) : (over ? Th.Card2 : Th.Input))) g.FillPath(b, p);
-                if (Selected) using (LinearGradientBrush b = new LinearGradientBrush(r, Th.Blue, Th.Cyan, 0)) using (Pen pen = new Pen(b, 1.8f)) g.DrawPath(pen, p);
+                if (Selected) using (LinearGradientBrush b = new LinearGradientBrush(r, Th.Blue, Th.Cyan, 0f)) using (Pen pen = new Pen(b, 1.8f)) g.DrawPath(pen, p);
                 else using (Pen pen = new Pen(Th.Border)) g.DrawPath(pen, p);
             }
             RectangleF ring = new RectangleF(14, (Height - 18) / 2f, 18, 18);
