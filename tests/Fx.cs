@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Microsoft.Win32;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace WeldaZa.Tests
+{
+    // Shared fixture: fresh user folders (XDG_*), a private LocalMachine registry, RPF7 writer, UI pumping.
+    static class Fx
+    {
+        public static readonly string Base = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fx");
+
+        static Fx()
+        {
+            if (Directory.Exists(Base)) Directory.Delete(Base, true);
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Base, "hklm"));
+        }
+
+        // New LocalApplicationData and ApplicationData for one test; returns its folder.
+        public static string Home()
+        {
+            string d = Path.Combine(Base, Guid.NewGuid().ToString("N").Substring(0, 8));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(d, "local"));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(d, "roam"));
+            Directory.CreateDirectory(Path.Combine(d, "local"));
+            Directory.CreateDirectory(Path.Combine(d, "roam"));
+            return d;
+        }
+
+        public static string Local(string rel) { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), rel); }
+
+        public static string Put(string path, byte[] data)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path, data);
+            return path;
+        }
+        public static string Put(string path, string text) { return Put(path, Encoding.UTF8.GetBytes(text)); }
+
+        public static RegistryKey Hklm(string path) { return RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).CreateSubKey(path); }
+
+        public static List<string> Cheats(Scanner s) { return WeldaZa.Cheats.From(s.Findings).Select(c => c.Name).ToList(); }
+        public static List<string> Susp(Scanner s) { return WeldaZa.Cheats.Suspicious(s.Findings).Select(c => c.Name).ToList(); }
+
+        public const uint Open = 0x4E45504F, Ng = 0x0FEFFFFF;
+
+        // RPF7 archive: root directory holding the files; a name ending in '~' is stored deflated.
+        public static byte[] Rpf(uint enc, params Tuple<string, byte[]>[] files)
+        {
+            var names = new MemoryStream(); names.WriteByte(0);
+            var data = new List<byte[]>(); var entries = new List<ulong[]>();
+            int count = files.Length + 1;
+            long block = (16 + count * 16 + files.Sum(f => f.Item1.Length + 1) + 1 + 511) / 512;
+            foreach (var f in files)
+            {
+                bool deflate = f.Item1.EndsWith("~");
+                string nm = f.Item1.TrimEnd('~');
+                long off = names.Length; var nb = Encoding.ASCII.GetBytes(nm + "\0"); names.Write(nb, 0, nb.Length);
+                byte[] stored = f.Item2;
+                if (deflate)
+                {
+                    var ms = new MemoryStream();
+                    using (var ds = new DeflateStream(ms, CompressionMode.Compress, true)) ds.Write(f.Item2, 0, f.Item2.Length);
+                    stored = ms.ToArray();
+                }
+                ulong v = (ulong)off | ((ulong)(deflate ? stored.Length : 0) << 16) | ((ulong)block << 40);
+                entries.Add(new[] { v, (ulong)f.Item2.Length });
+                data.Add(stored);
+                block += (stored.Length + 511) / 512;
+            }
+            var o = new MemoryStream(); var w = new BinaryWriter(o);
+            w.Write(0x52504637u); w.Write(count); w.Write((int)names.Length); w.Write(enc);
+            w.Write(0u); w.Write(0x7FFFFF00u); w.Write(1); w.Write(files.Length);
+            foreach (var e in entries) { w.Write(e[0]); w.Write((uint)e[1]); w.Write(0u); }
+            w.Write(names.ToArray());
+            foreach (var d in data) { w.Write(new byte[(512 - o.Length % 512) % 512]); w.Write(d); }
+            return o.ToArray();
+        }
+        public static Tuple<string, byte[]> F(string name, string text) { return Tuple.Create(name, Encoding.UTF8.GetBytes(text)); }
+        public static Tuple<string, byte[]> F(string name, byte[] data) { return Tuple.Create(name, data); }
+
+        // weapons.meta with guns given as (name, recoil, spread, lockOn, reloadRate)
+        public static string Weapons(params string[] guns)
+        {
+            var b = new StringBuilder("<CWeaponInfoBlob><Infos><Item><Infos>");
+            foreach (var g in guns)
+            {
+                var p = g.Split(',');
+                b.AppendFormat("<Item type=\"CWeaponInfo\"><Name>{0}</Name><FireType>INSTANT_HIT</FireType><AccuracySpread value=\"{2}\" />"
+                    + "<RecoilShakeAmplitude value=\"{1}\" /><LockOnRange value=\"{3}\" /><AnimReloadRate value=\"{4}\" /></Item>", p);
+            }
+            return b.Append("</Infos></Item></Infos></CWeaponInfoBlob>").ToString();
+        }
+
+        public static IEnumerable<Control> All(Control root)
+        {
+            foreach (Control c in root.Controls)
+            {
+                yield return c;
+                foreach (var x in All(c)) yield return x;
+            }
+        }
+        public static T Find<T>(Control root, Func<T, bool> pred = null) where T : Control
+        {
+            return All(root).OfType<T>().FirstOrDefault(c => pred == null || pred(c));
+        }
+
+        public static bool Pump(Func<bool> until, int ms = 20000)
+        {
+            var sw = Stopwatch.StartNew();
+            while (sw.ElapsedMilliseconds < ms)
+            {
+                Application.DoEvents();
+                if (until()) return true;
+                System.Threading.Thread.Sleep(10);
+            }
+            return false;
+        }
+
+        public static void Click(Control c)
+        {
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
+        }
+
+        // Main form shown with the splash run through to the start screen.
+        public static MainForm Start()
+        {
+            var f = new MainForm();
+            f.Show();
+            Xunit.Assert.True(Pump(() => Find<FInput>(f) != null), "start screen never appeared");
+            return f;
+        }
+    }
+}
