@@ -16,7 +16,7 @@ namespace WeldaZa
     {
         static readonly JavaScriptSerializer Js = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
 
-        const string Embedded = "https://discord.com/api/webhooks/WEBHOOK_ID/WEBHOOK_TOKEN";
+        const string Embedded = "";
 
         /// <summary>Webhook URL'i: önce sabit değere, o boşsa exe'nin yanındaki webhook.txt'ye bakılır.</summary>
         public static string Url

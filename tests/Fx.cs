@@ -130,6 +130,30 @@ namespace WeldaZa.Tests
             typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
         }
 
+        // The webhook stand-in on a free port, with webhook.txt beside the executable pointing at it.
+        public sealed class Hook : IDisposable
+        {
+            public static string Txt { get { return Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "webhook.txt"); } }
+            public readonly string Dir = Path.Combine(Base, "hook" + Guid.NewGuid().ToString("N").Substring(0, 6));
+            readonly WebhookStub.Server srv;
+            public readonly int Port;
+            public Hook(string token = "tok")
+            {
+                var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                l.Start(); Port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port; l.Stop();
+                srv = new WebhookStub.Server(Port, "42", "tok", Dir);
+                Point(token);
+            }
+            public void Point(string token) { File.WriteAllText(Txt, "http://127.0.0.1:" + Port + "/api/webhooks/42/" + token); }
+            public string[] Files() { return Directory.GetFiles(Dir).Select(Path.GetFileName).OrderBy(x => x, StringComparer.Ordinal).ToArray(); }
+            public Dictionary<string, object> Embed(int n)
+            {
+                var m = (Dictionary<string, object>)new System.Web.Script.Serialization.JavaScriptSerializer().DeserializeObject(File.ReadAllText(Path.Combine(Dir, n + ".json")));
+                return (Dictionary<string, object>)((object[])m["embeds"])[0];
+            }
+            public void Dispose() { srv.Dispose(); File.Delete(Txt); }
+        }
+
         // Main form shown with the splash run through to the start screen.
         public static MainForm Start()
         {
