@@ -18,21 +18,59 @@ namespace WeldaZa.Tests
     {
         public static readonly string Base = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fx");
 
+        static readonly string Path0 = Environment.GetEnvironmentVariable("PATH");
+        static readonly List<Action> undo = new List<Action>();
+        static string bin;
+
         static Fx()
         {
             if (Directory.Exists(Base)) Directory.Delete(Base, true);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Base, "hklm"));
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Undo();
         }
 
-        // New LocalApplicationData and ApplicationData for one test; returns its folder.
+        // Runs at the next Home() or at exit: undoes what a test left outside its own folder.
+        public static void Later(Action a) { undo.Add(a); }
+        static void Undo()
+        {
+            foreach (var a in undo) try { a(); } catch { }
+            undo.Clear();
+        }
+
+        // New user folders (LocalApplicationData, ApplicationData, Desktop), Windows folder (the current
+        // directory) and fake-tool folder at the front of PATH, for one test; returns its folder.
         public static string Home()
         {
+            Undo();
             string d = Path.Combine(Base, Guid.NewGuid().ToString("N").Substring(0, 8));
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(d, "local"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(d, "roam"));
-            Directory.CreateDirectory(Path.Combine(d, "local"));
-            Directory.CreateDirectory(Path.Combine(d, "roam"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(d, "local")).FullName);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(d, "roam")).FullName);
+            File.WriteAllText(Path.Combine(d, "roam", "user-dirs.dirs"), "XDG_DESKTOP_DIR=\"" + Path.Combine(d, "desk") + "\"\n");
+            bin = Directory.CreateDirectory(Path.Combine(d, "bin")).FullName;
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + Path0);
+            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(d, "win")).FullName;
             return d;
+        }
+
+        public static string Win(string rel) { return Path.Combine(Environment.CurrentDirectory, rel); }
+        public static string Roam(string rel) { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), rel); }
+        public static string Desk(string rel) { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), rel); }
+
+        // A fake Windows tool on PATH: its n-th run prints outputs[n-1] (the first one again past the end).
+        public static void Tool(string name, params string[] outputs)
+        {
+            string p = Path.Combine(bin, name);
+            for (int i = 0; i < outputs.Length; i++) File.WriteAllText(p + "." + (i + 1), outputs[i]);
+            File.WriteAllText(p, "#!/bin/sh\nn=$(cat \"$0.n\" 2>/dev/null || echo 0); n=$((n+1)); echo $n > \"$0.n\"\n"
+                + "[ -f \"$0.$n\" ] || n=1; cat \"$0.$n\"\n");
+            Process.Start("chmod", "+x " + p).WaitForExit();
+        }
+
+        public static void Reg(RegistryHive hive, string path, string name, object value)
+        {
+            var root = RegistryKey.OpenBaseKey(hive, RegistryView.Registry64);
+            using (var k = root.CreateSubKey(path)) k.SetValue(name, value);
+            Later(() => { using (var k = root.OpenSubKey(path, true)) k.DeleteValue(name, false); });
         }
 
         public static string Local(string rel) { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), rel); }
@@ -45,8 +83,7 @@ namespace WeldaZa.Tests
         }
         public static string Put(string path, string text) { return Put(path, Encoding.UTF8.GetBytes(text)); }
 
-        public static RegistryKey Hklm(string path) { return RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).CreateSubKey(path); }
-
+        public static Finding Hit(Scanner s, string cat, string level) { return s.Findings.FirstOrDefault(f => f.Cat == cat && f.Level == level); }
         public static List<string> Cheats(Scanner s) { return WeldaZa.Cheats.From(s.Findings).Select(c => c.Name).ToList(); }
         public static List<string> Susp(Scanner s) { return WeldaZa.Cheats.Suspicious(s.Findings).Select(c => c.Name).ToList(); }
 

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -53,6 +54,46 @@ namespace WeldaZa.Tests
                 Assert.NotNull(Fx.Find<Label>(f, l => l.Text == "Devam etmek için onay anahtarını aç."));
                 Assert.Null(Fx.Find<Ring>(f));
                 Assert.Null(KeyCheck.Validate("ELD-WXYZ-2345", out code));
+            }
+        }
+    
+        // The user's way through: key, quick card, consent, start; every step runs and the result is sent.
+        static MainForm Scan(string key)
+        {
+            var f = Fx.Start();
+            Fx.Find<FInput>(f).Box.Text = key;
+            Fx.Click(Fx.Find<ModeCard>(f, m => m.Title == "Hızlı tarama"));
+            Fx.Click(Fx.Find<FToggle>(f));
+            Fx.Click(Fx.Find<FButton>(f, b => b.Text == "TARAMAYI BAŞLAT"));
+            Assert.True(Fx.Pump(() => Fx.Find<BrandHeader>(f, b => b.Sub == "TARAMA TAMAMLANDI") != null, 600000), "scan never ended");
+            return f;
+        }
+
+        [Fact]
+        public void WholeQuickScanIsSent()
+        {
+            Fx.Put(Fx.Desk("tzxmenu_loader.exe"), "x");
+            using (var h = new Fx.Hook())
+            using (var f = Scan("ELD-SCAN-2345"))
+            {
+                Assert.NotNull(Fx.Find<Label>(f, l => l.Text == "Sonucun yetkililere iletildi."));
+                Assert.NotNull(Fx.Find<Label>(f, l => l.Text == "ELD-SCAN-2345"));
+                Assert.Contains("tzxmenu_loader.exe", File.ReadAllText(Path.Combine(h.Dir, "1-rapor_ELD-SCAN-2345.txt")));
+            }
+        }
+
+        [Fact]
+        public void FailedSendIsRetriedFromDoneScreen()
+        {
+            using (var h = new Fx.Hook("wrong"))
+            using (var f = Scan("ELD-SCAN-2346"))
+            {
+                Assert.NotNull(Fx.Find<Label>(f, l => l.Text == "Sonuç gönderilemedi. Tekrar dene."));
+                var retry = Fx.Find<FButton>(f, b => b.Text == "TEKRAR GÖNDER");
+                h.Point("tok");
+                Fx.Click(retry);
+                Assert.True(Fx.Pump(() => retry.Text == "GÖNDERİLDİ ✓"));
+                Assert.True(File.Exists(Path.Combine(h.Dir, "1.json")));
             }
         }
     }

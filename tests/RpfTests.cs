@@ -46,14 +46,10 @@ namespace WeldaZa.Tests
             Fx.Put(Path.Combine(gta, "GTA5.exe"), "x");
             Fx.Put(Path.Combine(gta, "update", "update.rpf"), Fx.Rpf(Fx.Open, Fx.F("readme.txt", "x")));
             Fx.Put(Path.Combine(mods, "car.rpf"), Fx.Rpf(Fx.Open, Fx.F("car.yft", "x")));
-            using (var k = Fx.Hklm(@"SOFTWARE\WOW6432Node\Rockstar Games\Grand Theft Auto V")) k.SetValue("InstallFolder", gta);
-            try
-            {
-                var s = Scan();
-                Assert.Equal(new[] { "Değiştirilmiş Oyun Arşivi" }, Fx.Cheats(s));
-                Assert.Equal(new[] { "RPF Mod Arşivi" }, Fx.Susp(s));
-            }
-            finally { using (var k = Fx.Hklm(@"SOFTWARE\WOW6432Node\Rockstar Games\Grand Theft Auto V")) k.DeleteValue("InstallFolder"); }
+            Fx.Reg(Microsoft.Win32.RegistryHive.LocalMachine, @"SOFTWARE\WOW6432Node\Rockstar Games\Grand Theft Auto V", "InstallFolder", gta);
+            var s = Scan();
+            Assert.Equal(new[] { "Değiştirilmiş Oyun Arşivi" }, Fx.Cheats(s));
+            Assert.Equal(new[] { "RPF Mod Arşivi" }, Fx.Susp(s));
         }
 
         [Fact]
