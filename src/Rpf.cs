@@ -58,7 +58,7 @@ namespace WeldaZa
                 int o = i * 16;
                 if (BitConverter.ToUInt32(t, o + 4) == 0x7FFFFF00)
                 {
-                    if (i != dir) Walk(s, bas, t, names, i, prefix + "/" + Name(names, BitConverter.ToInt32(t, o)), r, cheatName);
+                    if (i > dir) Walk(s, bas, t, names, i, prefix + "/" + Name(names, BitConverter.ToInt32(t, o)), r, cheatName);
                     continue;
                 }
                 ulong v = BitConverter.ToUInt64(t, o);

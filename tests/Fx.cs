@@ -150,16 +150,17 @@ namespace WeldaZa.Tests
             return All(root).OfType<T>().FirstOrDefault(c => pred == null || pred(c));
         }
 
+        // Runs the message loop until the condition holds or the time is up.
         public static bool Pump(Func<bool> until, int ms = 20000)
         {
             var sw = Stopwatch.StartNew();
-            while (sw.ElapsedMilliseconds < ms)
-            {
-                Application.DoEvents();
-                if (until()) return true;
-                System.Threading.Thread.Sleep(10);
-            }
-            return false;
+            bool ok = until();
+            var ctx = new ApplicationContext();
+            var t = new Timer { Interval = 20 };
+            t.Tick += (s, e) => { if ((ok = until()) || sw.ElapsedMilliseconds > ms) { t.Stop(); ctx.ExitThread(); } };
+            if (!ok) { t.Start(); Application.Run(ctx); }
+            t.Dispose();
+            return ok;
         }
 
         public static void Click(Control c)
