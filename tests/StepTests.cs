@@ -143,8 +143,9 @@ namespace WeldaZa.Tests
         [Fact]
         public void RecycleBinVersion2Entry()
         {
-            string sid = Path.Combine("/", "$Recycle.Bin", "S-1-5-21-test");
-            Fx.Later(() => Directory.Delete(sid, true));
+            string bin = Path.Combine("/", "$Recycle.Bin"), sid = Path.Combine(bin, "S-1-5-21-test");
+            bool had = Directory.Exists(bin);
+            Fx.Later(() => Directory.Delete(had ? sid : bin, true));
             var b = new MemoryStream(); var w = new BinaryWriter(b);
             string orig = @"C:\Users\ali\absolutemenu.exe";
             w.Write(2L); w.Write(100L); w.Write(DateTime.Now.ToFileTimeUtc()); w.Write(orig.Length + 1); w.Write(Encoding.Unicode.GetBytes(orig + "\0"));
