@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -150,9 +151,7 @@ namespace WeldaZa
         public static void KeywordScan(string text, string path, RpfReport report)
         {
             string low = (text ?? "").ToLowerInvariant();
-            foreach (var k in Cfg.Strong)
-                if (!report.TextHits.ContainsKey(k) && low.Contains(k)) report.TextHits[k] = path;
-            foreach (var k in Cfg.ContentBrand)
+            foreach (var k in Cfg.Strong.Concat(Cfg.ContentBrand))
                 if (!report.TextHits.ContainsKey(k) && low.Contains(k)) report.TextHits[k] = path;
             report.TextBytes += low.Length;
         }
