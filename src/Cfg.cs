@@ -18,15 +18,15 @@ namespace WeldaZa
 
         // ŞÜPHELİ araçlar
         public static readonly string[] Tools = {
-            "volumeid", "amidewin", "amideefi", "tmac", "macchanger", "serialchanger", "lastactivityview", "shellbagsview",
+            "volumeid", "amidewin", "amideefi", "macchanger", "serialchanger", "lastactivityview", "shellbagsview",
             "privazer", "bleachbit", "prefetchcleaner", "usnjournalcleaner", "eventlogcleaner", "historycleaner",
-            "cheatengine", "processhacker", "systeminformer", "extremeinjector", "xenos", "ksdumper", "x64dbg", "reclass",
+            "cheatengine", "processhacker", "systeminformer", "extremeinjector", "xenos", "ksdumper", "x64dbg",
             "dbk64", "iqvw64e" };
 
         // ŞÜPHELİ; yalnız ad başında veya harf olmayan karakterden sonra
         public static readonly string[] Weak = {
             "injector", "spoofer", "executor", "bypass", "cheat", "hack", "aimbot", "triggerbot", "wallhack", "silentaim",
-            "cleaner", "stamina" };
+            "cleaner", "stamina", "tmac", "reclass" };
 
         static HashSet<string> Set(params string[] s) { return new HashSet<string>(s, StringComparer.OrdinalIgnoreCase); }
 
@@ -45,8 +45,8 @@ namespace WeldaZa
 
         // ikili dosya içinde hile markası
         public static readonly string[] ContentBrand = {
-            "eulen.cc", "skript.gg", "redengine", "hammafia", "lynx menu", "lynx revolution", "tz project", "tzx menu",
-            "desudo", "absolute menu", "dopamine menu", "kiddion", "2take1", "cherax", "maestro menu", "fallout menu",
+            "eulen.cc", "skript.gg", "hammafia", "lynx menu", "lynx revolution", "tz project", "tzx menu",
+            "absolute menu", "dopamine menu", "kiddion", "2take1", "cherax", "maestro menu", "fallout menu",
             "yimmenu", "ozark menu", "phantom-x" };
 
         // hile özelliği dizeleri

@@ -23,6 +23,9 @@ namespace WeldaZa.Tests
             Assert.Null(Scanner.Classify("my-injector.dll", false, out kw));
             Assert.Null(Scanner.Classify("shackle.dll", true, out kw));          // "hack" not at a word start
             Assert.Null(Scanner.Classify("notes.txt", true, out kw));
+            Assert.Equal(Scanner.SUPHE, Scanner.Classify("TMAC_v6.exe", true, out kw));
+            foreach (var n in new[] { "test_macholib.py", "TargetMachine.h", "SecureClassLoader.java", "firmware_class" })
+                Assert.Null(Scanner.Classify(n, true, out kw));       // a short tool word across two words
             Assert.Null(kw);
         }
 

@@ -245,7 +245,9 @@ namespace WeldaZa.Tests
         {
             string pl = Fx.Local("FiveM/FiveM.app/plugins/");
             string pad = new string('.', 600);
-            Fx.Put(pl + "brand.dll", pad + "RedEngine v3");
+            Fx.Put(pl + "brand.dll", pad + "Hammafia v3");
+            Fx.Put(pl + "common.dll", Encoding.ASCII.GetBytes(pad + "TimeoutOverride\0SudoEnvironment\0entered\0engine::\0")
+                .Concat(Encoding.Unicode.GetBytes("SharedEngineDisabled")).ToArray());
             Fx.Put(pl + "feat.dll", pad + "Aimbot|TriggerBot|Wallhack|NoClip|GodMode");
             Fx.Put(pl + "rc.ahk", "; recoil\nMouseMove, 0, 3, 0, R");
             string hashed = Fx.Put(pl + "plain.dll", pad);
@@ -258,7 +260,8 @@ namespace WeldaZa.Tests
             {
                 var s = Run(x => { x.FiveM(); x.FileSystem(); x.ContentAnalysis(); });
                 Func<string, Finding> at = n => s.Findings.FirstOrDefault(f => f.Level == Scanner.HILE && f.Item.EndsWith(n));
-                Assert.Equal("içinde: redengine", at("brand.dll").Detail);
+                Assert.Equal("içinde: hammafia", at("brand.dll").Detail);
+                Assert.DoesNotContain(s.Findings, f => f.Cat == "İçerik imzası" && f.Item.EndsWith("common.dll"));
                 Assert.StartsWith("5 hile özelliği", at("feat.dll").Detail);
                 Assert.Equal("Makro", at("rc.ahk").Cat);
                 Assert.Equal("Hash eşleşmesi", at("plain.dll").Cat);
