@@ -364,7 +364,8 @@ namespace WeldaZa
             for (int i = 0; i < steps.Length; i++)
             {
                 if (!deepMode && i == UsnStep) continue;
-                curStep = i; s.StepFrac = 0f;
+                // StepFrac is reset before curStep moves, so the timer never reads the new step as done.
+                s.StepFrac = 0f; curStep = i;
                 var sw = Stopwatch.StartNew();
                 // A failing step is swallowed so the remaining steps and the report still run.
                 try { steps[i](); } catch { }

@@ -14,6 +14,8 @@ namespace WeldaZa
         /// </summary>
         public string Name, File, FullPath, Detail;
         public string Level = "HİLE";
+        // 2 = genel "Hile", 1 = bilinmeyen menü, 0 = belirli isim
+        public int Rank;
         public readonly List<string> Sources = new List<string>();
         /// <summary>
         /// Sources are kept unique and in first-seen order, so Where lists each way the item was
@@ -201,7 +203,7 @@ namespace WeldaZa
                 // name and usually no file (shown as "—").
                 bool drv = level == "ŞÜPHELİ" && (SysCats.Contains(f.Cat)
                     || (f.Cat == "USN günlüğü" && (f.Item ?? "").EndsWith("sürücüsü")));
-                string file, name;
+                string file, name; int rank = 0;
                 if (drv)
                 {
                     name = f.Cat == "USN günlüğü" ? "USN günlüğü silinmiş"
@@ -214,6 +216,7 @@ namespace WeldaZa
                 else
                 {
                     file = FileOf(f); name = NameOf(f);
+                    rank = name == "Hile" ? 2 : name == "Bilinmeyen hile menüsü" ? 1 : 0;
                     // In the suspicious list, a generic name is replaced by the category or a
                     // milder label, so that it does not read as a confirmed cheat.
                     if (level == "ŞÜPHELİ" && name == "Hile") name = f.Cat;                 // genel ifadeler
@@ -226,10 +229,10 @@ namespace WeldaZa
                 Cheat c;
                 if (!map.TryGetValue(key, out c))
                 {
-                    c = new Cheat { Name = name, File = file, FullPath = f.Item, Level = level };
+                    c = new Cheat { Name = name, File = file, FullPath = f.Item, Level = level, Rank = rank };
                     map[key] = c;
                 }
-                else if (c.Name == "Hile" || c.Name == "Bilinmeyen hile menüsü") c.Name = name; // daha net özelliği seç
+                else if (rank < c.Rank) { c.Name = name; c.Rank = rank; } // daha net özelliği seç
                 // sistem, RPF, makro ve içerik bulgularında ilk detay gösterilir
                 if (c.Detail == null && (drv || f.Cat == "RPF" || f.Cat == "Makro" || f.Cat.Contains("İçerik")))
                     c.Detail = Regex.Replace(f.Detail ?? "", @"^\[[^\]]+\]\s*", "");

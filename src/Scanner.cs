@@ -1116,11 +1116,14 @@ namespace WeldaZa
         public void EventLogs()
         {
             // Each pair is a log name and the ID of the event written when that log is cleared.
+            // Security logs 1102 in itself; other clears are 104 in System, naming the log in Channel.
             // Only the newest matching event is fetched.
             foreach (var log in new[] { Tuple.Create("System", 104), Tuple.Create("Security", 1102), Tuple.Create("Application", 104) })
             {
                 string xml = Run("wevtutil.exe",
-                    string.Format("qe {0} /q:\"*[System[(EventID={1})]]\" /c:1 /rd:true /f:xml", log.Item1, log.Item2),
+                    string.Format(log.Item2 == 104
+                        ? "qe System /q:\"*[System[(EventID={1})]] and *[UserData[LogFileCleared[Channel='{0}']]]\" /c:1 /rd:true /f:xml"
+                        : "qe {0} /q:\"*[System[(EventID={1})]]\" /c:1 /rd:true /f:xml", log.Item1, log.Item2),
                     Encoding.UTF8, 60000);
                 var m = Regex.Match(xml, @"SystemTime=[""']([^""']+)[""']");
                 DateTime ts;
@@ -1394,7 +1397,7 @@ namespace WeldaZa
                 if (sw.Elapsed.TotalMinutes > cap)
                 {
                     Log(string.Format("  Süre sınırına ulaşıldı ({0} dk), kalan {1:N0} dosya atlandı",
-                        cap, files.Count - (done - zips.Count)));
+                        cap, files.Count - (done - zips.Count) + 1));
                     break;
                 }
                 if (IsSelf(f)) continue;
