@@ -1537,13 +1537,13 @@ namespace WeldaZa
                 int pid;
                 if (f.Count >= 3 && f[0].Equals("svchost.exe", StringComparison.OrdinalIgnoreCase)
                     && int.TryParse(f[1], out pid))
-                    foreach (var s1 in f[2].Split(','))
+                    foreach (var svc in f[2].Split(','))
                     {
                         string lab;
                         // seenPid keeps a svchost process that hosts several of the listed
                         // services from being scanned twice. Only the first matching label is kept
                         // for that PID.
-                        if (svcLabels.TryGetValue(s1.Trim(), out lab) && seenPid.Add(pid))
+                        if (svcLabels.TryGetValue(svc.Trim(), out lab) && seenPid.Add(pid))
                             targets.Add(Tuple.Create(pid, lab));
                     }
             }
@@ -1942,21 +1942,21 @@ namespace WeldaZa
                     if (Rpf.IsWeaponMeta(nm))
                     {
                         string txt; try { txt = File.ReadAllText(f); } catch { continue; }
-                        var nr1 = new List<string>(); var ns1 = new List<string>();
-                        Rpf.AnalyzeWeapons(txt, nr1, ns1);
-                        var lk2 = new List<string>(); var fr2 = new List<string>();
+                        var noRecoil = new List<string>(); var noSpread = new List<string>();
+                        Rpf.AnalyzeWeapons(txt, noRecoil, noSpread);
+                        var lockOn = new List<string>(); var fastReload = new List<string>();
                         // The four-list overload fills the same recoil and spread lists again, and
                         // Distinct below removes the repeats.
-                        Rpf.AnalyzeWeapons(txt, nr1, ns1, lk2, fr2);
-                        nr1 = nr1.Distinct().ToList(); ns1 = ns1.Distinct().ToList();
-                        if (nr1.Count >= 3) Add(HILE, "RPF", f + " #norecoil",
-                            string.Format("[rpfnorecoil] citizen klasöründe {0} silahta geri tepme sıfırlanmış", nr1.Count));
-                        if (ns1.Count >= 3) Add(HILE, "RPF", f + " #nospread",
-                            string.Format("[rpfnospread] citizen klasöründe {0} silahta sekme sıfırlanmış", ns1.Count));
-                        if (lk2.Count >= 3) Add(HILE, "RPF", f + " #aim",
-                            string.Format("[rpfaim] citizen klasöründe {0} silahta kilitlenme menzili artırılmış", lk2.Count));
-                        if (fr2.Count >= 3) Add(HILE, "RPF", f + " #reload",
-                            string.Format("[rpfreload] citizen klasöründe {0} silahta şarjör hızı artırılmış", fr2.Count));
+                        Rpf.AnalyzeWeapons(txt, noRecoil, noSpread, lockOn, fastReload);
+                        noRecoil = noRecoil.Distinct().ToList(); noSpread = noSpread.Distinct().ToList();
+                        if (noRecoil.Count >= 3) Add(HILE, "RPF", f + " #norecoil",
+                            string.Format("[rpfnorecoil] citizen klasöründe {0} silahta geri tepme sıfırlanmış", noRecoil.Count));
+                        if (noSpread.Count >= 3) Add(HILE, "RPF", f + " #nospread",
+                            string.Format("[rpfnospread] citizen klasöründe {0} silahta sekme sıfırlanmış", noSpread.Count));
+                        if (lockOn.Count >= 3) Add(HILE, "RPF", f + " #aim",
+                            string.Format("[rpfaim] citizen klasöründe {0} silahta kilitlenme menzili artırılmış", lockOn.Count));
+                        if (fastReload.Count >= 3) Add(HILE, "RPF", f + " #reload",
+                            string.Format("[rpfreload] citizen klasöründe {0} silahta şarjör hızı artırılmış", fastReload.Count));
                         continue;
                     }
                     if (!(nm.EndsWith(".meta", StringComparison.OrdinalIgnoreCase) || nm.EndsWith(".xml", StringComparison.OrdinalIgnoreCase))) continue;

@@ -149,10 +149,10 @@ namespace WeldaZa
             if (err == null) return null;
 
             // ── yedek: aynı mesaj, sade ve logosuz ──
-            Dictionary<string, object> go = (Dictionary<string, object>)((object[])first["embeds"])[0];
-            go.Remove("thumbnail");
-            go["author"] = new Dictionary<string, object> { { "name", "WELDAZA • PC Check" } };
-            go["footer"] = new Dictionary<string, object> { { "text", "WELDAZA v11.0.0" } };
+            Dictionary<string, object> embed = (Dictionary<string, object>)((object[])first["embeds"])[0];
+            embed.Remove("thumbnail");
+            embed["author"] = new Dictionary<string, object> { { "name", "WELDAZA • PC Check" } };
+            embed["footer"] = new Dictionary<string, object> { { "text", "WELDAZA v11.0.0" } };
             if (PostMultipart(url, Js.Serialize(first), discordId, report, null) == null) return null;
 
             // ── son çare: DÜZ YAZI (embed değil, rol etiketleme yok) ──
@@ -228,7 +228,7 @@ namespace WeldaZa
         {
             try
             {
-                try { ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12 | (SecurityProtocolType)12288; }
+                try { ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12 | SecurityProtocolType.Tls13; }
                 catch { ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12; }
                 // Expect100Continue is disabled so the body is sent immediately instead of waiting
                 // for an interim server reply.
