@@ -1358,7 +1358,7 @@ namespace WeldaZa
                 bool skip = Deep ? Cfg.DeepSkip.Contains(name) : Cfg.QuickSkip.Contains(name);
                 // The Windows folder is never entered, so a full-drive root still skips it.
                 if (skip || string.Equals(d.TrimEnd('\\'), winDir, StringComparison.OrdinalIgnoreCase)) continue;
-                try { if ((File.GetAttributes(d) & System.IO.FileAttributes.ReparsePoint) != 0) continue; }
+                try { if ((File.GetAttributes(d) & FileAttributes.ReparsePoint) != 0) continue; }
                 catch { continue; }
                 // Each top-level folder gets an equal share of this root's progress span. Deeper
                 // calls keep their parent's span, so the bar moves only when a top-level folder
@@ -1997,14 +1997,14 @@ namespace WeldaZa
         /// This expects already lowercased text, because memory buffers are folded before matching,
         /// and it matches only at the very end of the text before the hit.
         /// </summary>
-        private static readonly System.Text.RegularExpressions.Regex PathAround = new System.Text.RegularExpressions.Regex(@"[a-z]:\\[a-z0-9 _\-\.\\\(\)\[\]]{1,240}$", System.Text.RegularExpressions.RegexOptions.Compiled);
+        private static readonly Regex PathAround = new Regex(@"[a-z]:\\[a-z0-9 _\-\.\\\(\)\[\]]{1,240}$", RegexOptions.Compiled);
         /// <summary>
         /// The lazy body with a required extension stops at the first listed extension. A path such
         /// as "c:\a.exe.bak" is therefore reported as "c:\a.exe". The body is 2 to 250 characters
         /// and excludes characters that are illegal in Windows paths.
         /// </summary>
-        private static readonly System.Text.RegularExpressions.Regex WinPath = new System.Text.RegularExpressions.Regex(@"[A-Za-z]:\\[^\0<>""|?*\r\n]{2,250}?\.(exe|dll|asi|bat|ahk|lua|zip|rar|7z)\b",
-            System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Compiled);
+        private static readonly Regex WinPath = new Regex(@"[A-Za-z]:\\[^\0<>""|?*\r\n]{2,250}?\.(exe|dll|asi|bat|ahk|lua|zip|rar|7z)\b",
+            RegexOptions.IgnoreCase | RegexOptions.Compiled);
         /// <summary>
         /// Any level other than HILE or SUPHE ranks last together with BILGI.
         /// </summary>

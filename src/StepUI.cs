@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Generic;
-
 using System.Drawing;
 using System.Drawing.Drawing2D;
-
-using System.Media;
-using System.Security.Cryptography;
-using System.Web;
 using System.Windows.Forms;
 namespace WeldaZa
 {
@@ -94,12 +89,12 @@ namespace WeldaZa
     {
         public bool Selected;
         public string Count = "";
-        public System.Drawing.Color Accent = Th.Blue;
+        public Color Accent = Th.Blue;
         private bool over;
         public FTab()
         {
-            Cursor = System.Windows.Forms.Cursors.Hand;
-            Font = Th.F(9.5f, System.Drawing.FontStyle.Bold);
+            Cursor = Cursors.Hand;
+            Font = Th.F(9.5f, FontStyle.Bold);
         }
         protected override void OnMouseEnter(EventArgs e) { over = true; Invalidate(); base.OnMouseEnter(e); }
         protected override void OnMouseLeave(EventArgs e) { over = false; Invalidate(); base.OnMouseLeave(e); }
@@ -131,7 +126,7 @@ namespace WeldaZa
     // ----------------- sonuc balonu --------------------------------
     internal class VerdictBadge : FControl
     {
-        public System.Drawing.Color Accent = Th.Green;
+        public Color Accent = Th.Green;
         public int Kind;
         private float pulse;
         public VerdictBadge() { }
@@ -178,14 +173,14 @@ namespace WeldaZa
             // Both DoubleBuffered and OwnerDraw are set here, so every row is painted by
             // OnDrawSubItem over a buffered surface. With them off, the list falls back to the
             // stock light look and flickers when it scrolls.
-            DoubleBuffered = true; OwnerDraw = true; View = System.Windows.Forms.View.Details;
+            DoubleBuffered = true; OwnerDraw = true; View = View.Details;
             FullRowSelect = true; HeaderStyle = ColumnHeaderStyle.None; BorderStyle = BorderStyle.None;
             BackColor = Th.Card; ForeColor = Th.Txt; Font = Th.F(9.25f, FontStyle.Regular);
             MultiSelect = false; ShowItemToolTips = true;
             // This image list exists only to set the row height. A list view in details view makes
             // each row as tall as its small images, so a 1 by 40 image gives 40 pixel rows with no
             // visible icon.
-            SmallImageList = new ImageList { ImageSize = new System.Drawing.Size(1, 40) };
+            SmallImageList = new ImageList { ImageSize = new Size(1, 40) };
             Win.DarkScroll(this);
         }
         /// <summary>
@@ -208,14 +203,14 @@ namespace WeldaZa
                 // Items with no Cheat tag are drawn in the normal text colour. Tagged items are
                 // amber only when the Level is exactly "ŞÜPHELİ", and any other Level string turns
                 // the dot red.
-                System.Drawing.Color col = c == null ? Th.Txt : (c.Level == "ŞÜPHELİ" ? Th.Amber : Th.Red);
+                Color col = c == null ? Th.Txt : (c.Level == "ŞÜPHELİ" ? Th.Amber : Th.Red);
                 // The dot is 8 by 8 and centred vertically, and a 14 by 14 halo is drawn around
                 // it. For a 40 pixel row it spans Y+16 to Y+24. The name text starts at X+30 so it
                 // clears the halo.
                 RectangleF dot = new RectangleF(e.Bounds.X + 14, e.Bounds.Y + e.Bounds.Height / 2f - 4, 8, 8);
                 using (SolidBrush b = new SolidBrush(Th.A(col, 60))) g.FillEllipse(b, RectangleF.Inflate(dot, 3, 3));
                 using (SolidBrush b = new SolidBrush(col)) g.FillEllipse(b, dot);
-                TextRenderer.DrawText(g, t, Th.F(9.5f, FontStyle.Bold), new System.Drawing.Rectangle(e.Bounds.X + 30, e.Bounds.Y, e.Bounds.Width - 36, e.Bounds.Height), Th.Txt, TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter);
+                TextRenderer.DrawText(g, t, Th.F(9.5f, FontStyle.Bold), new Rectangle(e.Bounds.X + 30, e.Bounds.Y, e.Bounds.Width - 36, e.Bounds.Height), Th.Txt, TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter);
                 // This 3 pixel bar at the left edge marks the selection. It is inset 4 pixels at
                 // the top and bottom, so on a 40 pixel row it is 32 pixels tall.
                 if (e.Item.Selected) using (SolidBrush b = new SolidBrush(Th.Txt)) g.FillRectangle(b, e.Bounds.X, e.Bounds.Y + 4, 3, e.Bounds.Height - 8);
@@ -223,7 +218,7 @@ namespace WeldaZa
             else
             {
                 Color col = e.ColumnIndex == 1 ? Th.Txt : Th.Muted;
-                System.Drawing.Rectangle rr = new System.Drawing.Rectangle(e.Bounds.X + 8, e.Bounds.Y, e.Bounds.Width - 14, e.Bounds.Height);
+                Rectangle rr = new Rectangle(e.Bounds.X + 8, e.Bounds.Y, e.Bounds.Width - 14, e.Bounds.Height);
                 // Column 1 always uses a fixed 9.25 regular font, and any further columns use the
                 // control's Font. The PathEllipsis flag makes long file paths shorten in the
                 // middle rather than at the end.
@@ -237,7 +232,7 @@ namespace WeldaZa
     {
         public bool Close;
         private bool over;
-        public WinBtn() { Cursor = System.Windows.Forms.Cursors.Hand; }
+        public WinBtn() { Cursor = Cursors.Hand; }
         protected override void OnMouseEnter(EventArgs e) { over = true; Invalidate(); base.OnMouseEnter(e); }
         protected override void OnMouseLeave(EventArgs e) { over = false; Invalidate(); base.OnMouseLeave(e); }
         protected override void OnPaint(PaintEventArgs e)
@@ -328,7 +323,7 @@ namespace WeldaZa
                     using (SolidBrush b = new SolidBrush(Th.A(Th.Blue, 28))) g.FillPath(b, p);
                     using (Pen pen = new Pen(Th.A(Th.Blue, 110))) g.DrawPath(pen, p);
                 }
-                Th.Text(g, caps[i], cf, Th.Txt, rr, System.Drawing.StringAlignment.Center, System.Drawing.StringAlignment.Center, false);
+                Th.Text(g, caps[i], cf, Th.Txt, rr, StringAlignment.Center, StringAlignment.Center, false);
                 x += widths[i] + 10;
             }
         }
@@ -382,7 +377,7 @@ namespace WeldaZa
         public bool Selected;
         public string Title = "", Sub = "";
         private bool over;
-        public ModeCard() { Cursor = System.Windows.Forms.Cursors.Hand; }
+        public ModeCard() { Cursor = Cursors.Hand; }
         /// <summary>
         /// The click sound plays before the base OnClick raises the Click event. It also plays when
         /// the card is already selected.

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using System.Runtime.InteropServices.ComTypes;
 using System.Windows.Forms;
 
 namespace WeldaZa
@@ -541,7 +540,7 @@ namespace WeldaZa
             countShown += Math.Max(0.15f, (countTarget - countShown) * 0.12f);
             // Snaps to the exact target, formatted with the current culture's digit grouping, then
             // goes idle.
-            if (countShown >= countTarget) { countShown = countTarget; Value = ((int)countTarget).ToString("N0"); countTarget = -1; }
+            if (countShown >= countTarget) { countShown = countTarget; Value = countTarget.ToString("N0"); countTarget = -1; }
             else { int n = (int)countShown; Value = n.ToString("N0"); }
             Invalidate();
         }
