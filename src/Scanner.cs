@@ -297,7 +297,7 @@ namespace WeldaZa
             }
         }
 
-        // -------------------- 1. system --------------------
+        // -------------------- system --------------------
         public void SystemInfo()
         {
             string hwid = RegGet(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Cryptography", "MachineGuid") as string;
@@ -338,7 +338,7 @@ namespace WeldaZa
             return dt.HasValue ? dt.Value.ToString("dd.MM.yyyy HH:mm") : "-";
         }
 
-        // -------------------- 2. processes + modules --------------------
+        // -------------------- processes + modules --------------------
         public void Processes()
         {
             var procs = Process.GetProcesses();
@@ -408,7 +408,7 @@ namespace WeldaZa
             }
         }
 
-        // -------------------- 3. services and drivers --------------------
+        // -------------------- services and drivers --------------------
         public void DriversServices()
         {
             var csv = Run("driverquery.exe", "/fo csv /nh", Oem(), 60000);
@@ -463,7 +463,7 @@ namespace WeldaZa
             }
         }
 
-        // -------------------- 4. startup and scheduled tasks --------------------
+        // -------------------- startup and scheduled tasks --------------------
         public void StartupTasks()
         {
             var runKeys = new[] {
@@ -524,7 +524,7 @@ namespace WeldaZa
             Log(string.Format("  {0} zamanlanmış görev satırı", count));
         }
 
-        // -------------------- 5. prefetch --------------------
+        // -------------------- prefetch --------------------
         public void Prefetch()
         {
             string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "Prefetch");
@@ -565,7 +565,7 @@ namespace WeldaZa
             }
         }
 
-        // -------------------- 6. BAM --------------------
+        // -------------------- BAM --------------------
         public void Bam()
         {
             var map = DeviceMap();
@@ -629,7 +629,7 @@ namespace WeldaZa
             Log(string.Format("  {0} BAM kaydı", n));
         }
 
-        // -------------------- 7. UserAssist --------------------
+        // -------------------- UserAssist --------------------
         public void UserAssist()
         {
             int n = 0;
@@ -673,7 +673,7 @@ namespace WeldaZa
             Log(string.Format("  {0} UserAssist kaydı", n));
         }
 
-        // -------------------- 8. ShimCache --------------------
+        // -------------------- ShimCache --------------------
         public void ShimCache()
         {
             var bytes = RegGet(RegistryHive.LocalMachine,
@@ -713,7 +713,7 @@ namespace WeldaZa
             Log(string.Format("  {0} ShimCache kaydı", n));
         }
 
-        // -------------------- 9. MuiCache --------------------
+        // -------------------- MuiCache --------------------
         public void MuiCache()
         {
             using (var k = Open(RegistryHive.CurrentUser, @"Software\Classes\Local Settings\Software\Microsoft\Windows\Shell\MuiCache"))
@@ -733,7 +733,7 @@ namespace WeldaZa
             }
         }
 
-        // -------------------- 10. recent items, file dialogs, Explorer history --------------------
+        // -------------------- recent items, file dialogs, Explorer history --------------------
         public void Recent()
         {
             string recentDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
@@ -774,7 +774,7 @@ namespace WeldaZa
             }
         }
 
-        // -------------------- 12. recycle bin --------------------
+        // -------------------- recycle bin --------------------
         public void RecycleBin()
         {
             int n = 0;
@@ -823,7 +823,7 @@ namespace WeldaZa
             Log(string.Format("  {0} silinmiş dosya", n));
         }
 
-        // -------------------- 13. USN journal --------------------
+        // -------------------- USN journal --------------------
         public void UsnJournal()
         {
             var drives = FixedDrives().Where(d => { try { return d.DriveFormat == "NTFS"; } catch { return false; } }).ToList();
@@ -908,7 +908,7 @@ namespace WeldaZa
             }
         }
 
-        // -------------------- 14. network traces --------------------
+        // -------------------- network traces --------------------
         public void Network()
         {
             string dns = Run("ipconfig.exe", "/displaydns", Oem(), 30000).ToLowerInvariant();
@@ -945,7 +945,7 @@ namespace WeldaZa
                 if (text.Contains(k)) { Add(SUPHE, cat, k, detail); return; }
         }
 
-        // -------------------- 15. browser history --------------------
+        // -------------------- browser history --------------------
         public void Browsers()
         {
             string local = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
@@ -1060,7 +1060,7 @@ namespace WeldaZa
             catch { }
         }
 
-        // -------------------- 16. Defender --------------------
+        // -------------------- Defender --------------------
         public void Defender()
         {
             var pref = PS("$p=Get-MpPreference; $p.ExclusionPath; '---'; $p.ExclusionProcess", 90000);
@@ -1112,7 +1112,7 @@ namespace WeldaZa
                 Add(BILGI, "Defender", "Gerçek zamanlı koruma kapalı", "Windows Defender devre dışı bırakılmış");
         }
 
-        // -------------------- 17. event logs --------------------
+        // -------------------- event logs --------------------
         public void EventLogs()
         {
             // Each pair is a log name and the ID of the event written when that log is cleared.
@@ -1145,7 +1145,7 @@ namespace WeldaZa
                 Add(BILGI, "Olay günlüğü", "Sistem saati değiştirilmiş", "son kayıtlarda " + n + " saat değişikliği");
         }
 
-        // -------------------- 18-19. FiveM / GTA V artifacts --------------------
+        // -------------------- FiveM / GTA V artifacts --------------------
         public void FiveM()
         {
             string app = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"FiveM\FiveM.app");
@@ -1273,7 +1273,7 @@ namespace WeldaZa
             }
         }
 
-        // -------------------- 20. generic file tree --------------------
+        // -------------------- generic file tree --------------------
         public void FileSystem()
         {
             string profile = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
@@ -1511,7 +1511,7 @@ namespace WeldaZa
             catch { }
         }
 
-        // -------------------- 21. process memory --------------------
+        // -------------------- process memory --------------------
         public void MemoryScan()
         {
             // Debug privilege lets OpenProcess reach service-hosting processes. Without admin
@@ -1662,7 +1662,7 @@ namespace WeldaZa
                     "[" + kv.Key + "] " + label + " belleğinde çalıştırma izi");
         }
 
-        // -------------------- 22. jump lists --------------------
+        // -------------------- jump lists --------------------
         private static string ReadAllShared(string path, int max = 16 * 1024 * 1024)
         {
             // Write and delete sharing are allowed so that files Windows keeps open, such as PCA
@@ -1741,7 +1741,7 @@ namespace WeldaZa
             }
         }
 
-        // -------------------- 23. macros --------------------
+        // -------------------- macros --------------------
         public void Macros()
         {
             string app = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
