@@ -282,10 +282,10 @@ namespace WeldaZa
         void StartScan()
         {
             string code;
-            string err2 = KeyCheck.Validate(keyBox.Box.Text, out code);
+            string keyError = KeyCheck.Validate(keyBox.Box.Text, out code);
             // Validation runs before the consent check, and the key is marked used only after both
             // pass, so a rejected attempt never uses up the key.
-            if (err2 != null) { err.Text = err2; keyBox.Box.Focus(); return; }
+            if (keyError != null) { err.Text = keyError; keyBox.Box.Focus(); return; }
             if (!agree.Checked) { err.Text = "Devam etmek için onay anahtarını aç."; return; }
             scanCode = code;
             KeyCheck.MarkUsed(code);
