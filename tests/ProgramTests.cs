@@ -56,7 +56,7 @@ namespace WeldaZa.Tests
                 Assert.Null(KeyCheck.Validate("ELD-WXYZ-2345", out code));
             }
         }
-    
+
         // The user's way through: key, quick card, consent, start; every step runs and the result is sent.
         static MainForm Scan(string key)
         {
